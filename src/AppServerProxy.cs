@@ -57,9 +57,8 @@ namespace AppServerClient
             // The channel must be replaced before logging in, because the session on a faulted
             // channel cannot be reused.
             Set_Appserver(g_valueA, g_valueB);
-            // Only a result of 1 counts as a failed login here. ProgramLogin returns 0 when the
-            // login call itself hits a communication error or timeout, so that case does not throw
-            // at this point.
+            // A result of 1 is a failed login: refused by the server, or a communication error or
+            // timeout on the login call itself.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -68,8 +67,10 @@ namespace AppServerClient
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call makes a new channel and drops the old one without closing it. The
+            // Each call makes a new channel and aborts the old one, which may be faulted. The
             // arguments are kept so InicializaServer can reconnect with the same values.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
         }
 
@@ -325,13 +326,13 @@ namespace AppServerClient
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException te)
             {
                 p_data_out = 0;
                 p_txtError = te.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

@@ -158,7 +158,7 @@ namespace AppServerClient.Tests
             Assert.Equal(0, proxy.EjecutarSQL(new object[] { 1 }, out datos, out error));
             host.Close();
             host = AppServerService.Abrir(Direccion);
-            Assert.Equal(0, proxy.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
+            Assert.Equal(1, proxy.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
             Assert.NotEmpty(error);
             proxy.Set_Appserver("localhost:8612", "AppServer");
             proxy.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error);
