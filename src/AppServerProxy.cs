@@ -12,7 +12,7 @@ namespace AppServerClient
     [Guid("DBDE4B7B-813D-4F32-9080-B243A17B940E"), ComVisible(true)]
     public interface IAppServerProxy
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string service);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -41,8 +41,8 @@ namespace AppServerClient
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_service;
 
         public AppServerProxy()
         { }
@@ -56,22 +56,22 @@ namespace AppServerClient
         {
             // The channel must be replaced before logging in, because the session on a faulted
             // channel cannot be reused.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             // A result of 1 is a failed login: refused by the server, or a communication error or
             // timeout on the login call itself.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_service = service;
             // Each call makes a new channel and aborts the old one, which may be faulted. The
             // arguments are kept so InicializaServer can reconnect with the same values.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<ServiceReference.IAppServerWcf>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IAppServerWcf>(server, service).Channel;
         }
 
         #region IAppServer
