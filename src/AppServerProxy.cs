@@ -125,7 +125,7 @@ namespace AppServerClient
             object[] parametro;
             // The service contract takes object[]. A single value is wrapped into a one-element
             // array, and an existing array is passed through unchanged.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 parametro = (object[])Params;
             else
                 parametro = new object[] { Params };
@@ -312,9 +312,8 @@ namespace AppServerClient
                 // Stored before the call, so a reconnect replays this same login input even if
                 // this attempt fails.
                 g_data_in = p_data_in;
-                object[] dataIN = (object[])p_data_in;
                 object[] dataOUT;
-                int result = com.ProgramLogin(dataIN, out dataOUT, out p_txtError);
+                int result = com.ProgramLogin((object[])p_data_in, out dataOUT, out p_txtError);
                 p_data_out = dataOUT;
                 return result;
             }
@@ -429,9 +428,8 @@ namespace AppServerClient
             {
                 // The caller must pass an object[]. Any other type fails the cast and is reported
                 // through the generic clause.
-                object[] ParProgram = (object[])pArrPrograma;
                 object[] pOutput;
-                com.BuscarPathProgramaArreglo(ParProgram, pStParams, pStTipUsua, pStCodUsua, out pOutput);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pOutput);
                 pDataOUT = pOutput;
             }
             catch (FaultException ex)
@@ -456,9 +454,7 @@ namespace AppServerClient
         {
             try
             {
-                object[] ParProgram = (object[])pDataIN;                
-                int resultado = com.GenerarRMT(ParProgram);               
-                return resultado;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -482,8 +478,7 @@ namespace AppServerClient
         {
             try
             {
-                object[] ParProgram = (object[])pDataIN;
-                com.AsignaEmpresa(ParProgram);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -507,9 +502,8 @@ namespace AppServerClient
         {            
             try
             {
-                object[] arreglo = (object[])pDataIN;
                 object[] respuesta;
-                int result = com.EjecutarSQL(arreglo, out respuesta, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out respuesta, out pStError);
                 pDataOUT = respuesta;
                 return result;
             }
@@ -520,18 +514,16 @@ namespace AppServerClient
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] arreglo = (object[])pDataIN;
                 object[] respuesta;
-                int result = com.EjecutarSQL(arreglo, out respuesta, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out respuesta, out pStError);
                 pDataOUT = respuesta;
                 return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] arreglo = (object[])pDataIN;
                 object[] respuesta;
-                int result = com.EjecutarSQL(arreglo, out respuesta, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out respuesta, out pStError);
                 pDataOUT = respuesta;
                 return result;
             }
